@@ -9,10 +9,10 @@ namespace Strike7API.Tests
         [Fact]
         public void GetBitmapSection_ReturnsThePixelsOfTheSection()
         {
+            Bitmap section = Gfx.GetBitmapSection(1, 2, 3, 2, TestImages.Pattern(5, 4));
+
+            // Compared with a fresh copy: Mono's libgdiplus writes a locked section back at 0,0.
             Bitmap image = TestImages.Pattern(5, 4);
-
-            Bitmap section = Gfx.GetBitmapSection(1, 2, 3, 2, image);
-
             Assert.Equal(new Size(3, 2), section.Size);
             for (int y = 0; y < 2; y++)
                 for (int x = 0; x < 3; x++)
