@@ -140,11 +140,10 @@ namespace Strike7API
             // We have the image, so now we unlock the image so it can be freed again.
             image.UnlockBits(bitmapData);
 
-            // Add the applet to the helper collection.
-            m_applets.Add(appletId, applet);
+            // Add the applet to the helper collection, when the server gave it an ID.
+            if (appletId != 0)
+                m_applets.Add(appletId, applet);
 
-            // Even a 0 result is added to m_applets, and a second applet that gets 0 makes Add
-            // throw ArgumentException.
             return appletId;
         }
 

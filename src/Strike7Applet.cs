@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 
 namespace Strike7API
 {
@@ -37,8 +38,8 @@ namespace Strike7API
         }
 
         /// <summary>
-        /// Stays 0 in this class; nothing shown assigns m_endPointType, so the type of each
-        /// activation arrives only through AppletActiveEventArgs.
+        /// The type (product ID) of the device this object is bound to, set by its activations;
+        /// 0 until the first.
         /// </summary>
         public long EndPointType
         {
@@ -105,11 +106,11 @@ namespace Strike7API
         }
 
         /// <summary>
-        /// Private constructor which is used to create a new sessions for a specific device.
+        /// Protected constructor which is used to create a new sessions for a specific device.
         /// This should only be called when a second device is connected and assigned a new sessions ID from the Strike7 Server.
         /// </summary>
         /// <param name="id">The ID of the Applet being spawned.</param>
-        private Strike7Applet(ushort id)
+        protected Strike7Applet(ushort id)
         {
             // A spawned session is built already open with the parent's applet ID, so its drawing
             // calls pass the m_id check and reach the shared applet on its own endpoint.
@@ -390,6 +391,12 @@ namespace Strike7API
                 // endPointId arrives as a ushort widened to int, so this cast loses nothing.
                 m_endPointId = (ushort)endPointId;
             }
+            else if (m_sessions.ContainsKey(endPointId))
+            {
+                // A device that has a session activates that session again.
+                m_sessions[endPointId].OnAppletActive(endPointId, endPointType);
+                return;
+            }
             else if (m_endPointId != (ushort)endPointId)
             {
                 // New session required 
@@ -397,7 +404,8 @@ namespace Strike7API
                 // The derived type must declare a constructor taking one ushort, private or not;
                 // Activator finds constructors by argument type, so without one this throws
                 // MissingMethodException.
-                Strike7Applet applet = (Strike7Applet)Activator.CreateInstance(type, new object[] { m_id });
+                Strike7Applet applet = (Strike7Applet)Activator.CreateInstance(type,
+                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { m_id }, null);
                 // Binds the new session to this device and raises AppletActive on the session, not
                 // on this object; handlers must be attached by the derived constructor to see it.
                 applet.OnAppletActive(endPointId, endPointType);
@@ -405,11 +413,11 @@ namespace Strike7API
                 // Store the newly started session.
                 m_sessions.Add(endPointId, applet);
                 
-                // A second activation from a device that already has a session calls
-                // Dictionary.Add with the same key, which throws ArgumentException.
                 return;
             }
 
+            // Keeps the type of the device this object is bound to.
+            m_endPointType = endPointType;
             // Raised only for the device this object is bound to.
             if (AppletActive != null)
                 AppletActive(this, new AppletActiveEventArgs(endPointType));

@@ -67,11 +67,13 @@ namespace Strike7API.Tests
         }
 
         [Fact]
-        public void Open_WithNoSupportedDevice_IsRefused()
+        public void Open_WithNoSupportedDevice_IsRefusedEachTime()
         {
             TestApplet applet = new TestApplet();
+            TestApplet other = new TestApplet();
 
             Assert.False(applet.Open("Clock", new Bitmap(1, 1)));
+            Assert.False(other.Open("Clock", new Bitmap(1, 1)));
             Assert.False(applet.IsOpen);
         }
 
@@ -98,6 +100,18 @@ namespace Strike7API.Tests
 
             Assert.False(applet.IsOpen);
             Assert.Equal(new[] { "CloseApplet " + id + " 65535" }, Device.Log());
+        }
+
+        [Fact]
+        public void Close_ClosesTheSessionsToo()
+        {
+            TestApplet applet = ActiveApplet();
+            Device.Active((ushort)applet.Id, 2, 22136);
+            TestApplet session = TestApplet.Sessions[TestApplet.Sessions.Count - 1];
+
+            applet.Close();
+
+            Assert.False(session.IsOpen);
         }
 
         // *** DRAWING ***
@@ -168,6 +182,39 @@ namespace Strike7API.Tests
 
             Assert.Equal(new[] { "Active 4660" }, applet.Events);
             Assert.Equal(5, applet.EndPointId);
+            Assert.Equal(4660, applet.EndPointType);
+        }
+
+        [Fact]
+        public void ActiveOnASecondDevice_MakesASessionForIt()
+        {
+            TestApplet applet = ActiveApplet();
+            int sessions = TestApplet.Sessions.Count;
+
+            Device.Active((ushort)applet.Id, 2, 22136);
+            TestApplet session = TestApplet.Sessions[sessions];
+            Device.Touch((ushort)applet.Id, 2, 30, 40, true);
+            session.UpdateScreen();
+
+            Assert.Equal(sessions + 1, TestApplet.Sessions.Count);
+            Assert.Equal(2, session.EndPointId);
+            Assert.Equal(22136, session.EndPointType);
+            Assert.Equal(new[] { "Active 22136", "Touch 30 40 True" }, session.Events);
+            Assert.Equal(new[] { "Active 4660" }, applet.Events);
+            Assert.Equal(new[] { "AppletUpdateScreen " + applet.Id + " 2" }, Device.Log());
+        }
+
+        [Fact]
+        public void ActiveAgainOnADeviceWithASession_GoesToThatSession()
+        {
+            TestApplet applet = ActiveApplet();
+            Device.Active((ushort)applet.Id, 2, 22136);
+            int sessions = TestApplet.Sessions.Count;
+
+            Device.Active((ushort)applet.Id, 2, 22136);
+
+            Assert.Equal(sessions, TestApplet.Sessions.Count);
+            Assert.Equal(new[] { "Active 22136", "Active 22136" }, TestApplet.Sessions[sessions - 1].Events);
         }
 
         [Fact]

@@ -47,5 +47,25 @@ namespace Strike7API.Tests
             Assert.Equal(0, to.GetPixel(2, 1).ToArgb());
             Assert.Equal(0, to.GetPixel(0, 0).ToArgb());
         }
+
+        [Fact]
+        public void CopyImage_BlendsOnlyWhenAsked()
+        {
+            Bitmap from = new Bitmap(1, 1);
+            from.SetPixel(0, 0, Color.FromArgb(128, 255, 0, 0));
+            Bitmap copied = new Bitmap(1, 1);
+            copied.SetPixel(0, 0, Color.White);
+            Bitmap blended = new Bitmap(1, 1);
+            blended.SetPixel(0, 0, Color.White);
+
+            Gfx.CopyImage(from, copied, 0, 0, false);
+            Gfx.CopyImage(from, blended, 0, 0, true);
+
+            Assert.Equal(Color.FromArgb(128, 255, 0, 0).ToArgb(), copied.GetPixel(0, 0).ToArgb());
+            Color pixel = blended.GetPixel(0, 0);
+            Assert.Equal(255, pixel.A);
+            Assert.Equal(255, pixel.R);
+            Assert.InRange(pixel.G, 126, 128);
+        }
     }
 }

@@ -12,9 +12,22 @@ namespace Strike7API.Tests
         /// </summary>
         public readonly List<string> Events = new List<string>();
 
+        /// <summary>
+        /// The sessions that the library made for further devices, in order.
+        /// </summary>
+        public static readonly List<TestApplet> Sessions = new List<TestApplet>();
+
         public TestApplet()
         {
             AttachHandlers();
+        }
+
+        // Private, so the library must find it as it finds a public one.
+        private TestApplet(ushort id)
+            : base(id)
+        {
+            AttachHandlers();
+            Sessions.Add(this);
         }
 
         private void AttachHandlers()

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
 namespace Strike7API.Helpers
@@ -84,8 +85,10 @@ namespace Strike7API.Helpers
         {
             // The Graphics object draws onto the destination bitmap in place.
             Graphics canvas = Graphics.FromImage(to);
-            // The alphaBlend argument is never read; DrawImage uses the Graphics default
-            // compositing. The source and target areas share one size, so nothing is scaled.
+            // Blending draws the source over the destination; without it the source's pixels,
+            // alpha included, replace the destination's.
+            canvas.CompositingMode = alphaBlend ? CompositingMode.SourceOver : CompositingMode.SourceCopy;
+            // The source and target areas share one size, so nothing is scaled.
             canvas.DrawImage(from, new Rectangle(destinationX, desitnationY, width, height), fromX, fromY, width, height, GraphicsUnit.Pixel);
             // Not disposed if DrawImage throws.
             canvas.Dispose();
