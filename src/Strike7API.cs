@@ -24,11 +24,13 @@ namespace Strike7API
         {
             get
             {
-                // Checked outside the lock only, so two threads racing here can each build an
-                // instance; each instance registers its native callbacks again.
+                // Checked outside the lock so that later reads take no lock, and again inside it so
+                // that only the first of two racing threads builds the instance and registers the
+                // native callbacks.
                 if (m_instance == null)
                     lock (padlock)
-                        m_instance = new Strike7API();
+                        if (m_instance == null)
+                            m_instance = new Strike7API();
                 // Built on first use, so the native callbacks are registered by the first
                 // OpenApplet call.
                 return m_instance;
