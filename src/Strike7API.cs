@@ -51,13 +51,13 @@ namespace Strike7API
         /// </summary>
         private SafeNativeMethods.AppletInactiveEvent m_appletInactiveDelegate;
         /// <summary>
-        /// Named as an event but it holds the delegate, like the field above.
+        /// Kept alive for the same reason as the fields above.
         /// </summary>
-        private SafeNativeMethods.AppletResetEvent m_appletResetEvent;
+        private SafeNativeMethods.AppletResetEvent m_appletResetDelegate;
         /// <summary>
         /// Kept alive for the same reason as the fields above.
         /// </summary>
-        private SafeNativeMethods.AppletTouchEvent m_appletTouchEvent;
+        private SafeNativeMethods.AppletTouchEvent m_appletTouchDelegate;
 
         /// <summary>
         /// Creates a new Strike7 API object
@@ -70,9 +70,9 @@ namespace Strike7API
             // both kept alive and registered.
             m_appletInactiveDelegate = Event_AppletInactive;
             // Stored before registration, as with the others.
-            m_appletResetEvent = Event_AppletReset;
+            m_appletResetDelegate = Event_AppletReset;
             // Stored before registration, as with the others.
-            m_appletTouchEvent = Event_AppletTouch;
+            m_appletTouchDelegate = Event_AppletTouch;
 
             // Register these events.
             // At the moment this done for all new connections.
@@ -81,9 +81,9 @@ namespace Strike7API
             // through m_applets.
             SafeNativeMethods.RegisterAppletInactiveEvent(m_appletInactiveDelegate, 0);
             // Passing 0 covers all applets, as above.
-            SafeNativeMethods.RegisterAppletResetEvent(m_appletResetEvent, 0);
+            SafeNativeMethods.RegisterAppletResetEvent(m_appletResetDelegate, 0);
             // Passing 0 covers all applets, as above.
-            SafeNativeMethods.RegisterAppletTouchEvent(m_appletTouchEvent, 0);
+            SafeNativeMethods.RegisterAppletTouchEvent(m_appletTouchDelegate, 0);
         }
 
 
